@@ -1,0 +1,10 @@
+namespace Install.Utilites.Tracing.Enum
+{
+    /// <summary>
+    /// Analytics event category.
+    /// </summary>
+    enum EventCategory
+    {
+        Download_Install_Desktop
+    }
+}

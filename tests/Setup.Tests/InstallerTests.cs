@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using Install.Utilites;
+using Install.Utilites.ZIP;
 using Xunit;
 
 namespace Setup.Tests
@@ -58,6 +59,23 @@ namespace Setup.Tests
             string url = $"http://127.0.0.1:{FreePort()}/app.7z";
 
             Assert.ThrowsAny<WebException>(() => new DownloadManager().DownloadFile(url, Path.Combine(folder, "app.7z"), null));
+        }
+
+        [Fact]
+        public void DeCompressExtractsEveryEntryWithItsFolders()
+        {
+            string target = Path.Combine(folder, "app");
+            Directory.CreateDirectory(target);
+
+            Assert.True(new ZIP_7z().DeCompress(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "sample.7z"), target, 1));
+            Assert.Equal("hello top\n", File.ReadAllText(Path.Combine(target, "readme.txt")));
+            Assert.Equal("nested content\n", File.ReadAllText(Path.Combine(target, "sub", "data.txt")));
+        }
+
+        [Fact]
+        public void DeCompressFailsWithoutAnArchive()
+        {
+            Assert.False(new ZIP_7z().DeCompress(Path.Combine(folder, "missing.7z"), folder, 1));
         }
 
         private static int FreePort()

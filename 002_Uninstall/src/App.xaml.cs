@@ -2,6 +2,7 @@ using System;
 using System.Net;
 using System.Windows;
 using System.Windows.Threading;
+using Install.Utilites;
 using Uninstall.Utilites;
 using Uninstall.ViewModel;
 

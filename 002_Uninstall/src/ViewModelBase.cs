@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.Windows.Media;
+using Install.Utilites;
 using Uninstall.Utilites;
 
 namespace Uninstall

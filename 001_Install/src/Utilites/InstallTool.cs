@@ -173,6 +173,7 @@ namespace Install.Utilites
                     try
                     {
                         File.Copy(uninstallFilegzPath, vFilegzPath);
+                        File.Copy(uninstallFilegzPath + ".config", vFilegzPath + ".config");
                     }
                     catch (Exception) { }
 
@@ -297,14 +298,14 @@ namespace Install.Utilites
 
                 string startMenu = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonPrograms), "Callerix", "FocuSee");
                 CreateShortcut(startMenu, Path.Combine(InstallPath, "FocuSee.exe"), "FocuSee", "FocuSee");
-                CreateShortcut(startMenu, Path.Combine(InstallPath, "uninstall.exe"), "FocuSee Uninstall");
+                CreateShortcut(startMenu, Path.Combine(InstallPath, "uninstall.exe"), "FocuSee Uninstall", "", "gv:" + SoftwareConfig.GAVersion);
             }
             catch (Exception)
             {
             }
         }
 
-        private void CreateShortcut(string folder, string target, string name, string description = "")
+        private void CreateShortcut(string folder, string target, string name, string description = "", string arguments = "")
         {
             Directory.CreateDirectory(folder);
 
@@ -315,6 +316,7 @@ namespace Install.Utilites
 
             IWshRuntimeLibrary.IWshShortcut shortcut = shell.CreateShortcut(shortcutPath) as IWshRuntimeLibrary.IWshShortcut;
             shortcut.TargetPath = target;
+            shortcut.Arguments = arguments;
             shortcut.Description = description;
 
             shortcut.WorkingDirectory = Path.GetDirectoryName(target);
@@ -341,7 +343,7 @@ namespace Install.Utilites
                 uninstallKey.SetValue("NoModify", 1, Microsoft.Win32.RegistryValueKind.DWord);
                 uninstallKey.SetValue("NoRepair", 1, Microsoft.Win32.RegistryValueKind.DWord);
                 uninstallKey.SetValue("DisplayIcon", InstallPath + "\\Setup.ico");
-                uninstallKey.SetValue("UninstallString", InstallPath + "\\uninstall.exe");
+                uninstallKey.SetValue("UninstallString", "\"" + InstallPath + "\\uninstall.exe\" gv:" + SoftwareConfig.GAVersion);
                 uninstallKey.SetValue("InstallLocation", InstallPath);
                 uninstallKey.SetValue("HelpLink", "https://vendor.example/guide/focusee/");
                 uninstallKey.SetValue("URLInfoAbout", "https://vendor.example/focusee");

@@ -4,8 +4,8 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using Uninstall.Utilites.Tracing;
-using Uninstall.Utilites.Tracing.Enum;
+using Install.Utilites.Tracing;
+using Install.Utilites.Tracing.Enum;
 
 namespace Uninstall.View
 {

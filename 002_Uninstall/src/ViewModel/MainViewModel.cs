@@ -1,5 +1,6 @@
-using Uninstall.Utilites.Tracing;
-using Uninstall.Utilites.Tracing.Enum;
+using Install;
+using Install.Utilites.Tracing;
+using Install.Utilites.Tracing.Enum;
 using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -17,7 +18,7 @@ namespace Uninstall.ViewModel
         public ICommand CommandUninstall { get; set; }
         public MainViewModel()
         {
-            this.CommandUninstall = new RelayCommand(OnUninstall);
+            this.CommandUninstall = new ClickCommand(OnUninstall);
             this.Title = GetResourceString("HomePage_Title");
             this.Tip = GetResourceString("HomePage_Tip");
         }
@@ -81,7 +82,7 @@ namespace Uninstall.ViewModel
 
         public UninstallFinishedViewModel()
         {
-            this.CommandSubmit = new RelayCommand(OnSubmit);
+            this.CommandSubmit = new ClickCommand(OnSubmit);
         }
 
         private void OnSubmit(object obj)

@@ -1,4 +1,5 @@
 using Install;
+using Install.Utilites;
 using Install.Utilites.Tracing;
 using Install.Utilites.Tracing.Enum;
 using System;
@@ -127,21 +128,26 @@ namespace Uninstall.ViewModel
             {
                  // The short delay lets the progress page show before removal starts.
                  await Task.Delay(200);
+                string result = "successful";
                 try
                 {
                     UninstallTool.Instance.Uninstall();
                 }
                 catch (Exception e)
                 {
-                    // The failure goes to a file relative to the working directory; the finished
-                    // event is still reported and the finish page still shown.
-                    File.AppendAllText("uninstalllog.txt", e.ToString());
+                    // The failure goes to the log; it is reported and the finish page shows it.
+                    result = "failed";
+                    LogMessage.Write($"uninstall failed: {e}");
                 }
-                TracingService.Tracing(EventCategory.Download_Install_Desktop, EventAction.US_Uninstall_Finished,"uninstall_finished=successful");
+                TracingService.Tracing(EventCategory.Download_Install_Desktop, EventAction.US_Uninstall_Finished, $"uninstall_finished={result}");
                 // Building and switching the view has to happen on the UI thread.
                 System.Windows.Application.Current.Dispatcher.Invoke(delegate ()
                 {
-                    var UninstallFinishedView = new View.UninstallFinishedView { DataContext = new UninstallFinishedViewModel() };
+                    var UninstallFinishedView = new View.UninstallFinishedView { DataContext = new UninstallFinishedViewModel
+                    {
+                        ErrorText = result == "failed" ? GetResourceString("Uninstall_Failed_Tip") : "",
+                        ErrorForeground = Brushes.Red
+                    } };
                     CacheTool.GetMainWindowViewModel().SwitchView(UninstallFinishedView);
                 });
             });

@@ -101,6 +101,7 @@ namespace Install.Utilites
             }
             tempPath = Path.Combine(tempPath, arg3);
             FileStream fs = new FileStream(tempPath, FileMode.Create);
+            Stream myStream = null;
             try
             {
                 HttpWebRequest myRequest = (HttpWebRequest)WebRequest.Create(url);
@@ -114,7 +115,7 @@ namespace Install.Utilites
                 {
                     return false;
                 }
-                Stream myStream = myRequest.GetResponse().GetResponseStream();
+                myStream = myRequest.GetResponse().GetResponseStream();
 
                 //定义一个Byte类型的数组用于读取下载的数据，每次读取1k
                 byte[] btArray = new byte[1024];
@@ -135,11 +136,12 @@ namespace Install.Utilites
                 }
                 fs.Close();
                 myStream.Close();
-                result = true;
+                result = !isSkip;
             }
             catch (Exception ex)
             {
                 fs.Close();
+                myStream?.Close();
                 result = false;
             }
             if (result)
@@ -192,62 +194,63 @@ namespace Install.Utilites
                 return false;
             }
             //以length开始读取远程文件
-            FileStream localFile = new FileStream(savePath, FileMode.Create);
-            Stream myStream = myRequest.GetResponse().GetResponseStream();
-
-            //定义一个Byte类型的数组用于读取下载的数据，每次读取1k
-            byte[] btArray = new byte[1024];
-
-            int contentSize = myStream.Read(btArray, 0, btArray.Length);
-
-            while (contentSize > 0)
+            using (FileStream localFile = new FileStream(savePath, FileMode.Create))
+            using (Stream myStream = myRequest.GetResponse().GetResponseStream())
             {
-                //检测是否下载暂停
-                if (isSkip)
+                //定义一个Byte类型的数组用于读取下载的数据，每次读取1k
+                byte[] btArray = new byte[1024];
+
+                int contentSize = myStream.Read(btArray, 0, btArray.Length);
+
+                while (contentSize > 0)
                 {
-                    break;
-                }
-                proc += contentSize;
-                double progress;
-                if (proc >= totalLength)
-                {
-                    progress = 1;
-                }
-                else
-                {
-                    progress = Math.Round((proc) / (totalLength), 4);
-                }
-                if (progressEvent != null)
-                {
-                    progressEvent(progress * 100, 0, 0, "");
+                    //检测是否下载暂停
+                    if (isSkip)
+                    {
+                        break;
+                    }
+                    proc += contentSize;
+                    double progress;
+                    if (proc >= totalLength)
+                    {
+                        progress = 1;
+                    }
+                    else
+                    {
+                        progress = Math.Round((proc) / (totalLength), 4);
+                    }
+                    if (progressEvent != null)
+                    {
+                        progressEvent(progress * 100, 0, 0, "");
+                    }
+
+                    //写入本地文件
+                    localFile.Write(btArray, 0, contentSize);
+
+                    //继续读取下载数据
+                    contentSize = myStream.Read(btArray, 0, btArray.Length);
                 }
 
-                //写入本地文件
-                localFile.Write(btArray, 0, contentSize);
+                while (proc < totalLength)
+                {
+                    //检测是否下载暂停
+                    if (isSkip)
+                    {
+                        break;
+                    }
+                    proc += 1024;
+                    Thread.Sleep(new Random().Next(0, 30));
+                    double progress = Math.Round((proc) / (totalLength), 4);
 
-                //继续读取下载数据
-                contentSize = myStream.Read(btArray, 0, btArray.Length);
+                    if (progressEvent != null)
+                    {
+                        progressEvent(progress * 100, 0, 0, "");
+                    }
+                }
+                localFile.Close();
+                myStream.Close();
             }
-
-            while (proc < totalLength)
-            {
-                //检测是否下载暂停
-                if (isSkip)
-                {
-                    break;
-                }
-                proc += 1024;
-                Thread.Sleep(new Random().Next(0, 30));
-                double progress = Math.Round((proc) / (totalLength), 4);
-
-                if (progressEvent != null)
-                {
-                    progressEvent(progress * 100, 0, 0, "");
-                }
-            }
-            localFile.Close();
-            myStream.Close();
-            return true;
+            return !isSkip;
         }
 
         private long GetLength(string url)

@@ -81,8 +81,10 @@ namespace Install.Utilites
             Directory.CreateDirectory(downVCDir);
             string downVCPath = Path.Combine(downVCDir, "vc_redist.exe");
 
-            WebClient _chromiumWebClient = new WebClient();
-            _chromiumWebClient.DownloadFile(downloadVCUrl, downVCPath);
+            using (WebClient _chromiumWebClient = new WebClient())
+            {
+                _chromiumWebClient.DownloadFile(downloadVCUrl, downVCPath);
+            }
 
             Process p = new Process();
             p.StartInfo.FileName = downVCPath;
@@ -94,6 +96,8 @@ namespace Install.Utilites
             p.Start();
 
             var outputWorker = p.StandardOutput.ReadToEnd();
+            p.WaitForExit();
+            p.Close();
         }
 
         private void ExcuteDownloadInstall(bool isRetry)
@@ -233,34 +237,36 @@ namespace Install.Utilites
 
         private bool ReleasseResource(string name, string targetFolder)
         {
-            System.IO.Stream wIcoStream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("Install.Resource.compoment." + name);
-            if (wIcoStream == null)
+            using (System.IO.Stream wIcoStream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("Install.Resource.compoment." + name))
             {
-                return false;
-            }
+                if (wIcoStream == null)
+                {
+                    return false;
+                }
 
-            string icoPath = System.IO.Path.Combine(targetFolder, name);
-            if (System.IO.File.Exists(icoPath))
-            {
+                string icoPath = System.IO.Path.Combine(targetFolder, name);
+                if (System.IO.File.Exists(icoPath))
+                {
+                    return true;
+                }
+                using (System.IO.FileStream icoFileStream = new System.IO.FileStream(icoPath, System.IO.FileMode.CreateNew, System.IO.FileAccess.ReadWrite))
+                {
+                    byte[] byt = new byte[20 * 1024 * 1024];
+                    int readSize = 0;
+                    int tempSize = 0;
+
+                    while (true)
+                    {
+                        readSize = wIcoStream.Read(byt, 0, byt.Length);
+                        if (readSize == 0)
+                            break;
+                        icoFileStream.Write(byt, 0, readSize);
+                        tempSize += readSize;
+                    }
+                }
+
                 return true;
             }
-            using (System.IO.FileStream icoFileStream = new System.IO.FileStream(icoPath, System.IO.FileMode.CreateNew, System.IO.FileAccess.ReadWrite))
-            {
-                byte[] byt = new byte[20 * 1024 * 1024];
-                int readSize = 0;
-                int tempSize = 0;
-
-                while (true)
-                {
-                    readSize = wIcoStream.Read(byt, 0, byt.Length);
-                    if (readSize == 0)
-                        break;
-                    icoFileStream.Write(byt, 0, readSize);
-                    tempSize += readSize;
-                }
-            }
-
-            return true;
         }
 
         private void InstallFailed(bool isDownloadProgress)
@@ -417,11 +423,11 @@ namespace Install.Utilites
                 }
             }
 
-            foreach (var directory in Directory.GetDirectories(InstallPath, "", SearchOption.TopDirectoryOnly))
+            foreach (var directory in Directory.GetDirectories(InstallPath, "*", SearchOption.TopDirectoryOnly))
             {
                 try
                 {
-                    Directory.Delete(directory);
+                    Directory.Delete(directory, true);
                 }
                 catch (Exception)
                 {

@@ -106,7 +106,7 @@ namespace Install.Utilites
             Language = text;
             switch (currentT)
             {
-                case "tw":
+                case "tc":
                     TracingUserAction.Instance.CurrentLanguage = "zh-TW";
                     break;
                 case "de":
@@ -124,7 +124,7 @@ namespace Install.Utilites
                 case "it":
                     TracingUserAction.Instance.CurrentLanguage = "it-IT";
                     break;
-                case "pt":
+                case "br":
                     TracingUserAction.Instance.CurrentLanguage = "pt-PT";
                     break;
                 case "zh":
@@ -165,12 +165,12 @@ namespace Install.Utilites
             ResourceDictionary imageDic = new ResourceDictionary();
             try
             {
-                imageDic.Source = new Uri("/Resource/Style/Theme.image." + language + ".xaml", UriKind.Relative);
+                imageDic.Source = new Uri("/Resource/Style/Theme.Image." + language + ".xaml", UriKind.Relative);
 
             }
             catch (Exception)
             {
-                imageDic.Source = new Uri("/Resource/Style/Theme.image.en.xaml", UriKind.Relative);
+                imageDic.Source = new Uri("/Resource/Style/Theme.Image.en.xaml", UriKind.Relative);
             }
             ResourceDictionary rd = Application.Current.Resources;
             ResourceDictionary oldDic = null;

@@ -55,9 +55,11 @@ namespace Install.Utilites
             {
                 try
                 {
-                    StreamWriter sw = File.AppendText(Instance.logPath);
-                    sw.WriteLine(string.Format("{0:yyyy-MM-dd HH:mm:ss}: {1}", DateTime.Now, msg));
-                    sw.Close();
+                    using (StreamWriter sw = File.AppendText(Instance.logPath))
+                    {
+                        sw.WriteLine(string.Format("{0:yyyy-MM-dd HH:mm:ss}: {1}", DateTime.Now, msg));
+                        sw.Close();
+                    }
                 }
                 catch (Exception)
                 {

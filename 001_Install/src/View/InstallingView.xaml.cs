@@ -11,7 +11,7 @@ namespace Install.View
     public partial class InstallingView : UserControl
     {
         /// <summary>
-        /// Created on each Loaded; it is never stopped, and _isLoaded is tracked but never checked.
+        /// Created on each Loaded and stopped on Unloaded; _isLoaded is tracked but never checked.
         /// </summary>
         System.Windows.Threading.DispatcherTimer timer;
 
@@ -47,6 +47,7 @@ namespace Install.View
         private void Control_Unloaded(object sender, RoutedEventArgs e)
         {
             _isLoaded = false;
+            timer?.Stop();
         }
 
         private void InstallingView_Loaded(object sender, RoutedEventArgs e)

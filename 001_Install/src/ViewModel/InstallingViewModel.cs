@@ -51,6 +51,7 @@ namespace Install.ViewModel
             {
                 await Task.Delay(200);
                 InstallTool.Instance.DownloadInstall(isRetry);
+                InstallTool.Instance.EventProgress -= Instance_EventProgress;
             });
         }
     }

@@ -180,7 +180,7 @@ namespace Install.Utilites.ZIP
         public bool CompressDirectory(string strInDirectoryPath, string strOutFilePath, string format)
         {
             bool Result = false;
-            string prameters = string.Format(" a \"{0}\" \"{1}\"  -r", strOutFilePath, strInDirectoryPath);
+            string prameters = string.Format(" a \"{0}\" \"{1}\"  -r {2}", strOutFilePath, strInDirectoryPath, format);
             if (RunProcess(prameters))
             {
                 if (File.Exists(strOutFilePath))
@@ -229,6 +229,7 @@ namespace Install.Utilites.ZIP
             start.RedirectStandardOutput = true;
             start.RedirectStandardError = true;
             p.StartInfo = start;
+            bool isOk = false;
             try
             {
                 p.OutputDataReceived += (s, e) =>
@@ -251,6 +252,7 @@ namespace Install.Utilites.ZIP
 
                     if (e.Data != null && e.Data.Contains($"Everything is Ok"))
                     {
+                        isOk = true;
                         KillProcess();
                     }
                 };
@@ -266,13 +268,18 @@ namespace Install.Utilites.ZIP
                 p.BeginOutputReadLine();
                 p.BeginErrorReadLine();
                 p.WaitForExit();
-                Result = true;
+                // A 7z killed after "Everything is Ok" has finished; any other exit is a failure.
+                Result = isOk || p.ExitCode == 0;
             }
             catch (Exception e)
             {
                 LogMessage.Write($"extract failed: {e.Message}");
                 Trace.TraceError("Decompress error:" + e.Message);
                 Result = false;
+            }
+            finally
+            {
+                p.Close();
             }
             return Result;
         }
@@ -281,12 +288,15 @@ namespace Install.Utilites.ZIP
         {
             try
             {
+                string CMDPath = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "7z.exe");
                 var process7z = Process.GetProcessesByName("7z");
                 if (process7z != null && process7z.Count() > 0)
                 {
                     foreach (Process process in process7z)
                     {
-                        process.Kill();
+                        // Only the installer's own 7z.exe; another program's 7z is left running.
+                        if (string.Equals(process.MainModule.FileName, CMDPath, StringComparison.OrdinalIgnoreCase))
+                            process.Kill();
                     }
                 }
             }

@@ -30,7 +30,7 @@ namespace Install
         /// Call this after the state read by the predicate changes, so bound controls query
         /// CanExecute again.
         /// </summary>
-        public void RaiseCanExcuteChanged() {
+        public void RaiseCanExecuteChanged() {
             this.CanExecuteChanged?.Invoke(this,null);
         }
 

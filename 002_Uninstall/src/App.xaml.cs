@@ -49,11 +49,11 @@ namespace Uninstall
 
         private void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
-            AppDomain AppDomain = sender as AppDomain;
+            AppDomain domain = sender as AppDomain;
             Exception sysEx = e.ExceptionObject as Exception;
             LogMessage.Write("!!!!!! Crash Infomation !!!!!!");
             LogMessage.Write("version: " + SoftwareConfig.GAVersion);
-            LogMessage.Write("run path: " + AppDomain.SetupInformation.ApplicationBase);
+            LogMessage.Write("run path: " + domain.SetupInformation.ApplicationBase);
             LogMessage.Write("message: " + sysEx.Message);
             LogMessage.Write("stack trace: " + sysEx.StackTrace);
             LogMessage.Write("!!!END!!!");

@@ -89,17 +89,17 @@ namespace Install.Utilites
             return msg;
         }
 
-        public bool DownloadConfig(string url, string arg1, string arg2, string arg3)
+        public bool DownloadConfig(string url, string companyFolder, string subFolder, string fileName)
         {
             isSkip = false;
             bool result = false;
             long length = 0;
-            string tempPath = System.IO.Path.Combine(Path.GetTempPath(), arg1, arg2);
+            string tempPath = Path.Combine(Path.GetTempPath(), companyFolder, subFolder);
             if (!Directory.Exists(tempPath))
             {
                 Directory.CreateDirectory(tempPath);
             }
-            tempPath = Path.Combine(tempPath, arg3);
+            tempPath = Path.Combine(tempPath, fileName);
             FileStream fs = new FileStream(tempPath, FileMode.Create);
             Stream myStream = null;
             try
@@ -161,7 +161,7 @@ namespace Install.Utilites
         {
             isSkip = false;
             long length = 0; //续传的起始位置
-            double proc = 0;   //是已经下载的文件的大小
+            double downloadedSize = 0;   //是已经下载的文件的大小
 
             //设置远程访问文件的连接，请求打开
             HttpWebRequest myRequest = (HttpWebRequest)WebRequest.Create(url);
@@ -209,15 +209,15 @@ namespace Install.Utilites
                     {
                         break;
                     }
-                    proc += contentSize;
+                    downloadedSize += contentSize;
                     double progress;
-                    if (proc >= totalLength)
+                    if (downloadedSize >= totalLength)
                     {
                         progress = 1;
                     }
                     else
                     {
-                        progress = Math.Round((proc) / (totalLength), 4);
+                        progress = Math.Round(downloadedSize / totalLength, 4);
                     }
                     if (progressEvent != null)
                     {
@@ -231,16 +231,16 @@ namespace Install.Utilites
                     contentSize = myStream.Read(btArray, 0, btArray.Length);
                 }
 
-                while (proc < totalLength)
+                while (downloadedSize < totalLength)
                 {
                     //检测是否下载暂停
                     if (isSkip)
                     {
                         break;
                     }
-                    proc += 1024;
+                    downloadedSize += 1024;
                     Thread.Sleep(new Random().Next(0, 30));
-                    double progress = Math.Round((proc) / (totalLength), 4);
+                    double progress = Math.Round(downloadedSize / totalLength, 4);
 
                     if (progressEvent != null)
                     {

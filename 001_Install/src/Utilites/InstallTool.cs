@@ -47,7 +47,7 @@ namespace Install.Utilites
         {
             try
             {
-                ExcuteDownloadInstall(isRetry);
+                ExecuteDownloadInstall(isRetry);
             }
             catch (Exception)
             {
@@ -57,7 +57,7 @@ namespace Install.Utilites
             }
         }
 
-        private bool CheckVCEnviorment()
+        private bool CheckVCEnvironment()
         {
             WRegistry reg = WRegistry.Open(Microsoft.Win32.RegistryHive.LocalMachine);
             reg.OpenKey("SOFTWARE");
@@ -70,7 +70,7 @@ namespace Install.Utilites
             return true;
         }
 
-        private void DownloadVCEnvir()
+        private void DownloadVCEnvironment()
         {
             string downloadVCUrl = "https://download.microsoft.com/download/9/3/F/93FCF1E7-E6A4-478B-96E7-D4B285925B00/vc_redist.x64.exe";
             string downVCDir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
@@ -81,9 +81,9 @@ namespace Install.Utilites
             Directory.CreateDirectory(downVCDir);
             string downVCPath = Path.Combine(downVCDir, "vc_redist.exe");
 
-            using (WebClient _chromiumWebClient = new WebClient())
+            using (WebClient webClient = new WebClient())
             {
-                _chromiumWebClient.DownloadFile(downloadVCUrl, downVCPath);
+                webClient.DownloadFile(downloadVCUrl, downVCPath);
             }
 
             Process p = new Process();
@@ -100,13 +100,13 @@ namespace Install.Utilites
             p.Close();
         }
 
-        private void ExcuteDownloadInstall(bool isRetry)
+        private void ExecuteDownloadInstall(bool isRetry)
         {
             LogMessage.Write($"installing......");
 
-            if (!CheckVCEnviorment())
+            if (!CheckVCEnvironment())
             {
-                DownloadVCEnvir();
+                DownloadVCEnvironment();
             }
 
             bool isDownloadSuccess = false;
@@ -161,8 +161,8 @@ namespace Install.Utilites
                 TracingUserAction.Instance.SubmitAction(EventCategory.Download_Install_Desktop,
                     EventAction.None, download_result);
 
-                ReleasseResource("7z.exe", System.AppDomain.CurrentDomain.BaseDirectory);
-                ReleasseResource("setup.ico", InstallPath);
+                ReleaseResource("7z.exe", System.AppDomain.CurrentDomain.BaseDirectory);
+                ReleaseResource("setup.ico", InstallPath);
 
                 LogMessage.Write($"extracting 7z......");
                 //解压
@@ -172,12 +172,12 @@ namespace Install.Utilites
                     IsInstallSuccess = true;
 
                     //复制卸载exe文件到安装目录
-                    string uninstallFilegzPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "uninstall.exe");
-                    string vFilegzPath = Path.Combine(InstallPath, "uninstall.exe");
+                    string uninstallSourcePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "uninstall.exe");
+                    string uninstallTargetPath = Path.Combine(InstallPath, "uninstall.exe");
                     try
                     {
-                        File.Copy(uninstallFilegzPath, vFilegzPath);
-                        File.Copy(uninstallFilegzPath + ".config", vFilegzPath + ".config");
+                        File.Copy(uninstallSourcePath, uninstallTargetPath);
+                        File.Copy(uninstallSourcePath + ".config", uninstallTargetPath + ".config");
                     }
                     catch (Exception) { }
 
@@ -235,21 +235,21 @@ namespace Install.Utilites
             }
         }
 
-        private bool ReleasseResource(string name, string targetFolder)
+        private bool ReleaseResource(string name, string targetFolder)
         {
-            using (System.IO.Stream wIcoStream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("Install.Resource.compoment." + name))
+            using (System.IO.Stream resourceStream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("Install.Resource.compoment." + name))
             {
-                if (wIcoStream == null)
+                if (resourceStream == null)
                 {
                     return false;
                 }
 
-                string icoPath = System.IO.Path.Combine(targetFolder, name);
-                if (System.IO.File.Exists(icoPath))
+                string targetPath = System.IO.Path.Combine(targetFolder, name);
+                if (System.IO.File.Exists(targetPath))
                 {
                     return true;
                 }
-                using (System.IO.FileStream icoFileStream = new System.IO.FileStream(icoPath, System.IO.FileMode.CreateNew, System.IO.FileAccess.ReadWrite))
+                using (System.IO.FileStream fileStream = new System.IO.FileStream(targetPath, System.IO.FileMode.CreateNew, System.IO.FileAccess.ReadWrite))
                 {
                     byte[] byt = new byte[20 * 1024 * 1024];
                     int readSize = 0;
@@ -257,10 +257,10 @@ namespace Install.Utilites
 
                     while (true)
                     {
-                        readSize = wIcoStream.Read(byt, 0, byt.Length);
+                        readSize = resourceStream.Read(byt, 0, byt.Length);
                         if (readSize == 0)
                             break;
-                        icoFileStream.Write(byt, 0, readSize);
+                        fileStream.Write(byt, 0, readSize);
                         tempSize += readSize;
                     }
                 }
@@ -389,9 +389,9 @@ namespace Install.Utilites
                 schemaKey.SetValue("", "URL:com.callerix." + "FocuSee".ToLower() + ".oauthredirecturl");
                 schemaKey.SetValue("URL Protocol", "");
 
-                var oNameKey = schemaKey.OpenOrCreateKey(@"shell\open\command");
-                string oVFilePath = "\"" + System.IO.Path.Combine(InstallPath, "FocuSee.exe") + "\" \"%1\"";
-                oNameKey.SetValue("", oVFilePath);
+                var commandKey = schemaKey.OpenOrCreateKey(@"shell\open\command");
+                string command = "\"" + System.IO.Path.Combine(InstallPath, "FocuSee.exe") + "\" \"%1\"";
+                commandKey.SetValue("", command);
             }
             catch (Exception)
             {

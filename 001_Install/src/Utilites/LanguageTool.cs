@@ -98,13 +98,13 @@ namespace Install.Utilites
                     text = "en";
                 }
             }
-            var currentT = text;
+            var systemLanguage = text;
             if (!string.IsNullOrEmpty(lan))
             {
                 text = lan;
             }
             Language = text;
-            switch (currentT)
+            switch (systemLanguage)
             {
                 case "tc":
                     TracingUserAction.Instance.CurrentLanguage = "zh-TW";

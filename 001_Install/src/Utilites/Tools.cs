@@ -18,8 +18,8 @@ namespace Install.Utilites
         public static bool OpenWindowDialog(string Title, string Description, DialogButtonType dialogButton)
         {
             ConfirmWindow window = new ConfirmWindow();
-            ConfirmWindowViewModel logViewModel = new ConfirmWindowViewModel(Title, Description, dialogButton);
-            window.DataContext = logViewModel;
+            ConfirmWindowViewModel viewModel = new ConfirmWindowViewModel(Title, Description, dialogButton);
+            window.DataContext = viewModel;
             return window.ShowDialog().Value;
         }
 
@@ -56,7 +56,7 @@ namespace Install.Utilites
 
                     if (i < buttonText.Length && i < action.Length && !string.IsNullOrEmpty(buttonText[i]))
                     {
-                        Button button = CreateReviewBtn(buttonStyleKey);
+                        Button button = CreateStyledButton(buttonStyleKey);
 
                         button.Margin = new Thickness(0, 0, 0, -4);
 
@@ -73,7 +73,7 @@ namespace Install.Utilites
             return block;
         }
 
-        public static Button CreateReviewBtn(string styleName)
+        public static Button CreateStyledButton(string styleName)
         {
             Button btn = new Button();
             var btnStyle = Application.Current.TryFindResource(styleName);

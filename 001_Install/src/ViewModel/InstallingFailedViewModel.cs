@@ -17,12 +17,12 @@ namespace Install.ViewModel
         {
             _isDownloadError = isDownloadProgress;
             CommandRetry = new ClickCommand(OnRetry);
-            CommandContoact = new ClickCommand(OnContact);
+            CommandContact = new ClickCommand(OnContact);
             Install_Error_Msg = Install.Utilites.Tools.CreateClickTextBlock(GetResourceString("Install_Error_Msg"),
                 new BrushConverter().ConvertFromString("#E6E6E6") as Brush,
                 GetResourceString("Contact_US"),
                  GetResourceString("Contact_US"),
-                CommandContoact, "FontButton1");
+                CommandContact, "FontButton1");
         }
         private void OnContact(object obj)
         {
@@ -48,7 +48,7 @@ namespace Install.ViewModel
         }
 
         public ICommand CommandRetry { get; set; }
-        public ICommand CommandContoact { get; set; }
+        public ICommand CommandContact { get; set; }
         private void OnRetry(object obj)
         {
             if (_isDownloadError == true)

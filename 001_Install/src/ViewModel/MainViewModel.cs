@@ -71,15 +71,15 @@ namespace Install.ViewModel
 
         private void InitContent()
         {
-            ICommand ss11 = new ClickCommand(OnPrivacyPolicy);
-            ICommand ss12 = new ClickCommand(OnTermsofUse);
+            ICommand privacyCommand = new ClickCommand(OnPrivacyPolicy);
+            ICommand termsCommand = new ClickCommand(OnTermsofUse);
 
             TremContent = Install.Utilites.Tools.CreateClickTextBlock(
                  GetResourceString("Agree_item"),
                  new BrushConverter().ConvertFromString("#A5A5A5") as Brush,
                  new string[] { "{0}", "{1}" },
                  new string[] { GetResourceString("Agree_Privacy"), GetResourceString("Agree_Terms") },
-                 new ICommand[] { ss11, ss12 },
+                 new ICommand[] { privacyCommand, termsCommand },
                  "StyleTerms");
         }
 
@@ -156,23 +156,23 @@ namespace Install.ViewModel
             bool isOk = false;
             try
             {
-                var clrVersion = Environment.OSVersion.Version;
-                var version = clrVersion.Major.ToString() + "." + clrVersion.Minor.ToString();
-                if (clrVersion.Major >= 10)
+                var osVersion = Environment.OSVersion.Version;
+                var version = osVersion.Major.ToString() + "." + osVersion.Minor.ToString();
+                if (osVersion.Major >= 10)
                 {
                     isOk = true;
                 }
                 else
                 {
                     version = GetOSInfo("Version");
-                    System.Version sysModel;
-                    if (!System.Version.TryParse(version, out sysModel))
+                    System.Version wmiVersion;
+                    if (!System.Version.TryParse(version, out wmiVersion))
                     {
                         isOk = true;
                     }
                     else
                     {
-                        if (sysModel.Major >= 10)
+                        if (wmiVersion.Major >= 10)
                         {
                             isOk = true;
                         }
@@ -220,25 +220,25 @@ namespace Install.ViewModel
         /// <returns></returns>
         private bool CheckSoftExist(string name)
         {
-            bool isExited = false;
+            bool isExisted = false;
             try
             {
                 string exeName = name + ".exe";
                 WRegistry hklm = WRegistry.Open(Microsoft.Win32.RegistryHive.LocalMachine);
 
-                WRegistry currentUnistall = hklm.OpenKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\FocuSee");
+                WRegistry uninstallKey = hklm.OpenKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\FocuSee");
 
                 string s = string.Empty;
 
-                currentUnistall.OpenKey(s);
+                uninstallKey.OpenKey(s);
 
-                isExited = true;
+                isExisted = true;
             }
             catch
             {
-                isExited = false;
+                isExisted = false;
             }
-            return isExited;
+            return isExisted;
         }
 
         private static string GetOSInfo(string key)

@@ -112,12 +112,12 @@ namespace Uninstall.ViewModel
             this.VisibilityLogo = Visibility.Collapsed;
             // The progress handler is hooked before Uninstall is called so no early progress
             // report is lost.
-            UninstallTool.Instance.EventProgress += Instance_EvntProgress;
+            UninstallTool.Instance.EventProgress += Instance_EventProgress;
             // Not awaited: the constructor returns at once and the work goes on in the background.
             Uninstall();
         }
 
-        private void Instance_EvntProgress(double obj)
+        private void Instance_EventProgress(double obj)
         {
             ProgressValue = obj;
         }
@@ -143,12 +143,12 @@ namespace Uninstall.ViewModel
                 // Building and switching the view has to happen on the UI thread.
                 System.Windows.Application.Current.Dispatcher.Invoke(delegate ()
                 {
-                    var UninstallFinishedView = new View.UninstallFinishedView { DataContext = new UninstallFinishedViewModel
+                    var finishedView = new View.UninstallFinishedView { DataContext = new UninstallFinishedViewModel
                     {
                         ErrorText = result == "failed" ? GetResourceString("Uninstall_Failed_Tip") : "",
                         ErrorForeground = Brushes.Red
                     } };
-                    CacheTool.GetMainWindowViewModel().SwitchView(UninstallFinishedView);
+                    CacheTool.GetMainWindowViewModel().SwitchView(finishedView);
                 });
             });
         }

@@ -306,13 +306,13 @@ namespace Install.Utilites.ZIP
         /// <summary>
         /// 判断指定的压缩文件是否是完整的木有被修改
         /// </summary>
-        /// <param name="romPath"></param>
+        /// <param name="archivePath"></param>
         /// <returns></returns>
-        public bool Completeness(string romPath)
+        public bool Completeness(string archivePath)
         {
             var _7zName = "7z.exe";
             string CMDPath = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "x86_7z", _7zName);
-            return ExecuteCmd("\"" + CMDPath + "\" t \"" + romPath + "\"  test").Contains("Everything is Ok");
+            return ExecuteCmd("\"" + CMDPath + "\" t \"" + archivePath + "\"  test").Contains("Everything is Ok");
         }
 
         /// <summary>

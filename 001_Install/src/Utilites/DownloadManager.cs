@@ -79,7 +79,7 @@ namespace Install.Utilites
                 }
                 object obj = null;
                 (languageObj as Dictionary<string, object>)?.TryGetValue(os, out obj);
-                if (obj is string && obj != null)
+                if (obj is string)
                 {
                     msg = obj as string;
                 }

@@ -60,9 +60,8 @@ namespace Install.Utilites
         private bool CheckVCEnvironment()
         {
             WRegistry reg = WRegistry.Open(Microsoft.Win32.RegistryHive.LocalMachine);
-            reg.OpenKey("SOFTWARE");
 
-            WRegistry vcKey = reg.OpenKey(@"Software\\WOW6432Node\\Microsoft\\VisualStudio\\14.0\\VC\\Runtimes\\x64");
+            WRegistry vcKey = reg.OpenKey(@"Software\WOW6432Node\Microsoft\VisualStudio\14.0\VC\Runtimes\x64");
             if (vcKey.Registry == null)
             {
                 return false;
@@ -95,7 +94,7 @@ namespace Install.Utilites
             p.StartInfo.CreateNoWindow = true;
             p.Start();
 
-            var outputWorker = p.StandardOutput.ReadToEnd();
+            p.StandardOutput.ReadToEnd();
             p.WaitForExit();
             p.Close();
         }
@@ -253,7 +252,6 @@ namespace Install.Utilites
                 {
                     byte[] byt = new byte[20 * 1024 * 1024];
                     int readSize = 0;
-                    int tempSize = 0;
 
                     while (true)
                     {
@@ -261,7 +259,6 @@ namespace Install.Utilites
                         if (readSize == 0)
                             break;
                         fileStream.Write(byt, 0, readSize);
-                        tempSize += readSize;
                     }
                 }
 
@@ -368,7 +365,6 @@ namespace Install.Utilites
             try
             {
                 WRegistry reg = WRegistry.Open(Microsoft.Win32.RegistryHive.LocalMachine);
-                reg.OpenKey(@"SOFTWARE\Callerix");
                 var uninstallAdminKey = reg.OpenKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion\AppCompatFlags\Layers");
                 uninstallAdminKey?.DeleteValue(Path.Combine(InstallPath, "FocuSee.exe"));
                 uninstallAdminKey?.DeleteValue(Path.Combine(InstallPath, "FocuSeeEditor.exe"));

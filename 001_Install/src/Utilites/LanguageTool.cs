@@ -81,10 +81,6 @@ namespace Install.Utilites
                 {
                     text = "br";
                 }
-                else if (info.Contains("es-"))
-                {
-                    text = "es";
-                }
                 else if (info.Contains("zh-") && !info.Contains("-cn"))
                 {
                     text = "tc";

@@ -37,10 +37,9 @@ namespace Install.Utilites
 
         public async static Task WriteAsync(string message)
         {
-            var msg = message;
             await Task.Run(() =>
             {
-                Write(msg);
+                Write(message);
             });
         }
 
@@ -58,7 +57,6 @@ namespace Install.Utilites
                     using (StreamWriter sw = File.AppendText(Instance.logPath))
                     {
                         sw.WriteLine(string.Format("{0:yyyy-MM-dd HH:mm:ss}: {1}", DateTime.Now, msg));
-                        sw.Close();
                     }
                 }
                 catch (Exception)

@@ -82,7 +82,7 @@ namespace Install.Utilites
             if (string.IsNullOrEmpty(Language))
                 Language = "en-US";
             TracingService.Instance.SetParameters(Version, GAVersion, GASource);
-            var strLan = Language.ToString();
+            var strLan = Language;
             string fileLan = "en";
             if (strLan.Contains("ar-"))
                 fileLan = "ar";

@@ -44,14 +44,12 @@ namespace Install.Utilites
                 return block;
             }
 
-            var markArray = (string[])message.Split(mask, System.StringSplitOptions.None);
+            var markArray = message.Split(mask, System.StringSplitOptions.None);
 
             if (markArray != null && markArray.Length > mask.Length)
             {
                 for (int i = 0; i < markArray.Length; i ++)
                 {
-                    Run run = new Run();
-                    run.Text = markArray[i];
                     block.Inlines.Add(markArray[i]);
 
                     if (i < buttonText.Length && i < action.Length && !string.IsNullOrEmpty(buttonText[i]))

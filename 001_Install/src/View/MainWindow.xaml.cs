@@ -106,16 +106,15 @@ namespace Install.View
         /// </summary>
         void Clip(FrameworkElement element, CornerRadius round, double borderThickness = 0)
         {
-            FrameworkElement ele = element;
             PathGeometry pathGeo = new PathGeometry();
             PathFigure path = new PathFigure();
             path.StartPoint = new Point(borderThickness, borderThickness + round.TopLeft);
             pathGeo.Figures.Add(path);
             // Assigned before the segments are added; the segments still take effect because the
             // figure belongs to the same geometry.
-            ele.Clip = pathGeo;
-            double eleWidth = ele.ActualWidth;
-            double eleHeigh = ele.ActualHeight;
+            element.Clip = pathGeo;
+            double eleWidth = element.ActualWidth;
+            double eleHeigh = element.ActualHeight;
             // Falls back to the declared Width and Height before layout; these are NaN if unset.
             if (eleWidth == 0)
                 eleWidth = element.Width;

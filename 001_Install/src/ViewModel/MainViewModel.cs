@@ -223,14 +223,11 @@ namespace Install.ViewModel
             bool isExisted = false;
             try
             {
-                string exeName = name + ".exe";
                 WRegistry hklm = WRegistry.Open(Microsoft.Win32.RegistryHive.LocalMachine);
 
                 WRegistry uninstallKey = hklm.OpenKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\FocuSee");
 
-                string s = string.Empty;
-
-                uninstallKey.OpenKey(s);
+                uninstallKey.OpenKey(string.Empty);
 
                 isExisted = true;
             }

@@ -62,13 +62,12 @@ namespace Uninstall.View
         /// </summary>
         private void Clip(FrameworkElement element, CornerRadius round, double borderThickness = 0)
         {
-            var rect = element;
             var path = new PathGeometry();
             var figure = new PathFigure { StartPoint = new Point(borderThickness, borderThickness + round.TopLeft) };
             path.Figures.Add(figure);
-            rect.Clip = path;
-            double width = rect.ActualWidth;
-            double height = rect.ActualHeight;
+            element.Clip = path;
+            double width = element.ActualWidth;
+            double height = element.ActualHeight;
             // Before layout ActualWidth and ActualHeight are 0, so the declared Width and Height
             // are used instead.
             if (width == 0) width = element.Width;

@@ -39,7 +39,7 @@ namespace Install.Utilites
             string language = LanguageTool.Language;
             if (_tempPath == "")
             {
-                DownloadConfig(defaultConfigUrl, "Callerix", "Update", "Config.Plist");
+                DownloadConfig(defaultConfigUrl, SoftwareConfig.Company, "Update", "Config.Plist");
             }
             if (File.Exists(_tempPath))
             {

@@ -110,9 +110,9 @@ namespace Install.Utilites
 
             bool isDownloadSuccess = false;
 
-            if (!InstallPath.EndsWith("FocuSee"))
+            if (!InstallPath.EndsWith(SoftwareConfig.SoftwareName))
             {
-                InstallPath = Path.Combine(InstallPath, "FocuSee");
+                InstallPath = Path.Combine(InstallPath, SoftwareConfig.SoftwareName);
             }
 
             try
@@ -171,8 +171,8 @@ namespace Install.Utilites
                     IsInstallSuccess = true;
 
                     //复制卸载exe文件到安装目录
-                    string uninstallSourcePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "uninstall.exe");
-                    string uninstallTargetPath = Path.Combine(InstallPath, "uninstall.exe");
+                    string uninstallSourcePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, SoftwareConfig.UninstallExeName);
+                    string uninstallTargetPath = Path.Combine(InstallPath, SoftwareConfig.UninstallExeName);
                     try
                     {
                         File.Copy(uninstallSourcePath, uninstallTargetPath);
@@ -202,7 +202,7 @@ namespace Install.Utilites
                     try
                     {
                         LogMessage.Write($"startup......");
-                        Process.Start(Path.Combine(InstallPath, "FocuSee.exe"));
+                        Process.Start(Path.Combine(InstallPath, SoftwareConfig.StartupExeName));
                         TracingUserAction.Instance.SubmitAction(EventCategory.Download_Install_Desktop,
                             EventAction.Start_Application, $"start_app=successful");
                     }
@@ -291,17 +291,17 @@ namespace Install.Utilites
                 try
                 {
                     CreateShortcut(Environment.GetFolderPath(Environment.SpecialFolder.CommonDesktopDirectory),
-                        Path.Combine(InstallPath, "FocuSee.exe"), "FocuSee");
+                        Path.Combine(InstallPath, SoftwareConfig.StartupExeName), SoftwareConfig.SoftwareName);
                 }
                 catch (Exception)
                 {
                     CreateShortcut(Environment.GetFolderPath(Environment.SpecialFolder.Desktop),
-                        Path.Combine(InstallPath, "FocuSee.exe"), "FocuSee");
+                        Path.Combine(InstallPath, SoftwareConfig.StartupExeName), SoftwareConfig.SoftwareName);
                 }
 
-                string startMenu = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonPrograms), "Callerix", "FocuSee");
-                CreateShortcut(startMenu, Path.Combine(InstallPath, "FocuSee.exe"), "FocuSee", "FocuSee");
-                CreateShortcut(startMenu, Path.Combine(InstallPath, "uninstall.exe"), "FocuSee Uninstall", "", "gv:" + SoftwareConfig.GAVersion);
+                string startMenu = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonPrograms), SoftwareConfig.Company, SoftwareConfig.SoftwareName);
+                CreateShortcut(startMenu, Path.Combine(InstallPath, SoftwareConfig.StartupExeName), SoftwareConfig.SoftwareName, SoftwareConfig.SoftwareName);
+                CreateShortcut(startMenu, Path.Combine(InstallPath, SoftwareConfig.UninstallExeName), "FocuSee Uninstall", "", "gv:" + SoftwareConfig.GAVersion);
             }
             catch (Exception)
             {
@@ -340,20 +340,20 @@ namespace Install.Utilites
                 callerixKey.SetValue("Install_Dir", InstallPath, Microsoft.Win32.RegistryValueKind.String);
 
                 var uninstallKey = reg.OpenOrCreateKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\FocuSee");
-                uninstallKey.SetValue("DisplayName", "FocuSee");
-                uninstallKey.SetValue("Publisher", "Callerix Inc.");
+                uninstallKey.SetValue("DisplayName", SoftwareConfig.SoftwareName);
+                uninstallKey.SetValue("Publisher", SoftwareConfig.Publisher);
                 uninstallKey.SetValue("DisplayVersion", SoftwareConfig.GAVersion);
                 uninstallKey.SetValue("NoModify", 1, Microsoft.Win32.RegistryValueKind.DWord);
                 uninstallKey.SetValue("NoRepair", 1, Microsoft.Win32.RegistryValueKind.DWord);
                 uninstallKey.SetValue("DisplayIcon", InstallPath + "\\Setup.ico");
                 uninstallKey.SetValue("UninstallString", "\"" + InstallPath + "\\uninstall.exe\" gv:" + SoftwareConfig.GAVersion);
                 uninstallKey.SetValue("InstallLocation", InstallPath);
-                uninstallKey.SetValue("HelpLink", "https://vendor.example/guide/focusee/");
-                uninstallKey.SetValue("URLInfoAbout", "https://vendor.example/focusee");
-                uninstallKey.SetValue("URLUpdateInfo", "https://vendor.example/focusee");
+                uninstallKey.SetValue("HelpLink", SoftwareConfig.URLGuide);
+                uninstallKey.SetValue("URLInfoAbout", SoftwareConfig.URLAbout);
+                uninstallKey.SetValue("URLUpdateInfo", SoftwareConfig.URLUpdateInfo);
 
                 var uninstallAdminKey = WRegistry.Open(Microsoft.Win32.RegistryHive.LocalMachine).OpenOrCreateKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion\AppCompatFlags\Layers");
-                uninstallAdminKey.SetValue(Path.Combine(InstallPath, "uninstall.exe"), "~ RUNASADMIN");
+                uninstallAdminKey.SetValue(Path.Combine(InstallPath, SoftwareConfig.UninstallExeName), "~ RUNASADMIN");
             }
             catch (Exception)
             {
@@ -366,9 +366,9 @@ namespace Install.Utilites
             {
                 WRegistry reg = WRegistry.Open(Microsoft.Win32.RegistryHive.LocalMachine);
                 var uninstallAdminKey = reg.OpenKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion\AppCompatFlags\Layers");
-                uninstallAdminKey?.DeleteValue(Path.Combine(InstallPath, "FocuSee.exe"));
+                uninstallAdminKey?.DeleteValue(Path.Combine(InstallPath, SoftwareConfig.StartupExeName));
                 uninstallAdminKey?.DeleteValue(Path.Combine(InstallPath, "FocuSeeEditor.exe"));
-                uninstallAdminKey?.DeleteValue(Path.Combine(InstallPath, "uninstall.exe"));
+                uninstallAdminKey?.DeleteValue(Path.Combine(InstallPath, SoftwareConfig.UninstallExeName));
             }
             catch (Exception e)
             {
@@ -381,12 +381,12 @@ namespace Install.Utilites
             try
             {
                 var schemaKey = WRegistry.Open(Microsoft.Win32.RegistryHive.CurrentUser)
-                    .OpenOrCreateKey(name).OpenOrCreateKey("com.callerix." + "FocuSee".ToLower() + ".oauthredirecturl");
-                schemaKey.SetValue("", "URL:com.callerix." + "FocuSee".ToLower() + ".oauthredirecturl");
+                    .OpenOrCreateKey(name).OpenOrCreateKey("com.callerix." + SoftwareConfig.SoftwareName.ToLower() + ".oauthredirecturl");
+                schemaKey.SetValue("", "URL:com.callerix." + SoftwareConfig.SoftwareName.ToLower() + ".oauthredirecturl");
                 schemaKey.SetValue("URL Protocol", "");
 
                 var commandKey = schemaKey.OpenOrCreateKey(@"shell\open\command");
-                string command = "\"" + System.IO.Path.Combine(InstallPath, "FocuSee.exe") + "\" \"%1\"";
+                string command = "\"" + Path.Combine(InstallPath, SoftwareConfig.StartupExeName) + "\" \"%1\"";
                 commandKey.SetValue("", command);
             }
             catch (Exception)

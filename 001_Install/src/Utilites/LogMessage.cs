@@ -73,8 +73,8 @@ namespace Install.Utilites
             try
             {
                 string folderPath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData),
-                    "Callerix",
-                    "FocuSee",
+                    SoftwareConfig.Company,
+                    SoftwareConfig.SoftwareName,
                     "InstallLog");
                 Directory.CreateDirectory(folderPath);
                 if (!string.IsNullOrEmpty(logPath))

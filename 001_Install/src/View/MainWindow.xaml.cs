@@ -32,7 +32,7 @@ namespace Install.View
             // without asking.
             if (!InstallTool.Instance.IsInstallSuccess)
             {
-                string tip = string.Format(LanguageTool.GetResourceString("ExitTip"), "FocuSee");
+                string tip = string.Format(LanguageTool.GetResourceString("ExitTip"), SoftwareConfig.SoftwareName);
                 if (!Tools.OpenWindowDialog("", tip, Tools.DialogButtonType.OKCancel))
                 {
                     // Declining only cancels the close; it is still reported to analytics.

@@ -9,7 +9,7 @@ namespace Install.ViewModel
         public InstallingViewModel(bool isRetry)
         {
             this.isRetry = isRetry;
-            InstallTip = string.Format(LanguageTool.GetResourceString("Progress_Downloading"), "FocuSee");
+            InstallTip = string.Format(LanguageTool.GetResourceString("Progress_Downloading"), SoftwareConfig.SoftwareName);
             InstallTool.Instance.EventProgress += Instance_EventProgress;
             Install();
         }

@@ -108,9 +108,9 @@ namespace Install.ViewModel
                 {
                     return;
                 }
-                if (Process.GetProcessesByName("FocuSee").Length > 0)
+                if (Process.GetProcessesByName(SoftwareConfig.SoftwareName).Length > 0)
                 {
-                    var message = string.Format(LanguageTool.GetResourceString("SoftwareRunning_Tip"), "FocuSee");
+                    var message = string.Format(LanguageTool.GetResourceString("SoftwareRunning_Tip"), SoftwareConfig.SoftwareName);
                     if (!Tools.OpenWindowDialog("", message, Tools.DialogButtonType.OKCancel))
                     {
                         return;
@@ -119,16 +119,16 @@ namespace Install.ViewModel
 
                 if (GetHardDiskFreeSpace(InstallPath) < 702545920)
                 {
-                    var message1 = string.Format(LanguageTool.GetResourceString("Install_Error_No_Enough_Space"), "FocuSee");
+                    var message1 = string.Format(LanguageTool.GetResourceString("Install_Error_No_Enough_Space"), SoftwareConfig.SoftwareName);
                     if (!Tools.OpenWindowDialog("", message1, Tools.DialogButtonType.OKCancel))
                     {
                         return;
                     }
                 }
 
-                if (CheckSoftExist("FocuSee") == true)
+                if (CheckSoftExist(SoftwareConfig.SoftwareName) == true)
                 {
-                    var message2 = string.Format(LanguageTool.GetResourceString("Alert_Existed_Should_Replace"), "FocuSee");
+                    var message2 = string.Format(LanguageTool.GetResourceString("Alert_Existed_Should_Replace"), SoftwareConfig.SoftwareName);
                     if (!Tools.OpenWindowDialog("", message2, Tools.DialogButtonType.OKCancel))
                     {
                         return;
@@ -142,7 +142,7 @@ namespace Install.ViewModel
             }
             else
             {
-                var message = string.Format(LanguageTool.GetResourceString("Agree_Alert_Title"), "FocuSee");
+                var message = string.Format(LanguageTool.GetResourceString("Agree_Alert_Title"), SoftwareConfig.SoftwareName);
                 Tools.OpenWindowDialog("", message, Tools.DialogButtonType.OK);
             }
         }

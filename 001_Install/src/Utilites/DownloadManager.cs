@@ -247,8 +247,6 @@ namespace Install.Utilites
                         progressEvent(progress * 100, 0, 0, "");
                     }
                 }
-                localFile.Close();
-                myStream.Close();
             }
             return !isSkip;
         }
